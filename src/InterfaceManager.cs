@@ -131,7 +131,7 @@ public class InterfaceManager : MonoBehaviour
 			}
 			else if (currentView == MainMenu)
 			{
-				instance.popupManager.ShowConfirmationDialog("Do you want\nto exit the game?", ExitGame);
+				instance.popupManager.ShowConfirmationDialog("Do you want\nto exit the game?", ExitGame, null);
 			}
 			else if (currentView == SelectLevelMenu)
 			{

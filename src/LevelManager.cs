@@ -265,7 +265,7 @@ public class LevelManager : MonoBehaviour
                 GameObject go = CurrentLevel.GetLandPart(i, j);
                 go.transform.parent = grid.transform;
                 go.transform.localScale = new Vector3(delta, delta, 1);
-                go.transform.localPosition = new Vector3(pos + i * gridScaleValue, pos + j * gridScaleValue + VERTICAL_OBJECTS_OFFSET, CurrentLevel.Land[i, j] == Level.LandType.Dry ? -0.02f : -0.01f);
+                go.transform.localPosition = new Vector3(pos + i * gridScaleValue, pos + j * gridScaleValue + VERTICAL_OBJECTS_OFFSET, CurrentLevel.Land[i, j] == Level.LandType.Land ? -0.02f : -0.01f);
             }
         }
     }

@@ -1,0 +1,6 @@
+public enum MusicTypes
+{
+	NONE,
+	MENU,
+	PLAY_IN_GAME
+}

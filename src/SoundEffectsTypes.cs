@@ -1,0 +1,12 @@
+public enum SoundEffectsTypes
+{
+	None,
+	CHIP_LOCATE,
+	CLICK,
+	ERROR,
+	HORN,
+	OPEN_CHEST,
+	SHIP_BELL,
+	WIN,
+	WIND
+}

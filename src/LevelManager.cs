@@ -145,6 +145,7 @@ public class LevelManager : MonoBehaviour
 		    SoundEffectsController.Instance.PlayEffect(SoundEffectsTypes.CLICK);
 		    tutorial.SetActive(true);
 		};
+		tutorial.GetComponent<TouchManager>().Click += () => tutorial.SetActive(false);
 
 		victoryScreen.onNextLevel += LoadNextLevel;
 		victoryScreen.onRestart += Restart;
@@ -185,7 +186,7 @@ public class LevelManager : MonoBehaviour
 
     public void ShowExitPopup()
     {
-        InterfaceManager.Instance.popupManager.ShowConfirmationDialog(CONFIRM_EXIT, ReturnToMenu, null);
+        InterfaceManager.Instance.popupManager.ShowConfirmationDialog(CONFIRM_EXIT, ReturnToMenuWithAnalytics, null);
     }
 
     public void Init()

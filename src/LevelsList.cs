@@ -219,7 +219,7 @@ public class LevelsList : MonoBehaviour
         levelsLine = new GameObject("LevelsLine");
         levelsLine.transform.parent = transform;
         levelsLine.transform.localPosition = Vector3.zero;
-        minLinePosition = -(int)(Vars.CurrentPackage.Levels.Count / (WIDTH * HEIGHT) - 0.01f);
+        minLinePosition = -(int)((float)Vars.CurrentPackage.Levels.Count / (WIDTH * HEIGHT) - 0.01f);
         maxLinePosition = 0;
         RenderLevels();
         levelsLine.transform.localPosition = new Vector3(currentLinePosition, 0);

@@ -56,4 +56,63 @@ public abstract class GameTest : IDisposable
     protected static string Text(string name) { return Find(name).GetComponent<UILabel>().text; }
 
     protected static void NoErrors() { Assert.Empty(Engine.Errors); }
+
+    protected static T Get<T>(string name) where T : class { return Find(name).GetComponent<T>(); }
+
+    /// <summary>Closes the share popup of the first start and opens the chest on show.</summary>
+    protected static void OpenChest()
+    {
+        if (Find("NoBtn") != null) Tap("NoBtn");
+        Tap("PackButtonOpened(Clone)");
+        Driver.Wait(0.5f);
+    }
+
+    /// <summary>Taps the level's button in level select and closes the tutorial if it shows.</summary>
+    protected static void StartLevel(int number)
+    {
+        GameObject button = Engine.Objects.Where(go => go.name == "LevelBtn(Clone)" && go.activeInHierarchy).ElementAt(number - 1);
+        Vector3 p = Driver.ScreenPosition(button.GetComponent<LevelButton>().buttonManager.gameObject);
+        Driver.Tap(p.x, p.y);
+        Driver.Frames(2);
+        if (Find("Tutorial") != null) Tap("Tutorial");
+    }
+
+    protected static Chip[] Chips { get { return Engine.Objects.Where(go => go.name == "chip" && go.activeInHierarchy).Select(go => go.GetComponent<Chip>()).ToArray(); } }
+
+    /// <summary>The screen point of a board cell's centre, as LevelManager lays the grid.</summary>
+    protected static Vector3 CellOnScreen(float x, float y)
+    {
+        float cell = 0.47f / LevelManager.CurrentLevel.Width;
+        return Camera.main.WorldToScreenPoint(new Vector3(-0.235f + (x + 0.5f) * cell, -0.235f + (y + 0.5f) * cell + 0.012f, 0));
+    }
+
+    /// <summary>Drags the chip by one of its cells so that its origin lands on the board cell (x, y).</summary>
+    protected static void DragChip(Chip chip, float x, float y)
+    {
+        Vector3 from = Camera.main.WorldToScreenPoint(chip.Parts[0].transform.position);
+        Vector3 delta = CellOnScreen(x, y) - Camera.main.WorldToScreenPoint(chip.transform.position);
+        Driver.Drag(from.x, from.y, from.x + delta.x, from.y + delta.y);
+        Driver.Frames(2);
+    }
+
+    protected static void TapChip(Chip chip)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(chip.Parts[0].transform.position);
+        Driver.Tap(p.x, p.y);
+        Driver.Wait(0.6f);
+    }
+
+    /// <summary>Turns the chip back as its answer lies and puts it in its answer's place.</summary>
+    protected static void PlaceChip(Chip chip)
+    {
+        for (int i = 0; i < chip.RotationCount; i++) TapChip(chip);
+        float minX = chip.Parts.Min(p => p.transform.localPosition.x), minY = chip.Parts.Min(p => p.transform.localPosition.y);
+        DragChip(chip, chip.AnswerPosition.X - minX, chip.AnswerPosition.Y - minY);
+    }
+
+    protected static void SolveLevel()
+    {
+        foreach (Chip chip in Chips) PlaceChip(chip);
+        Driver.Wait(0.5f);
+    }
 }

@@ -47,6 +47,7 @@ public abstract class GameTest : IDisposable
 
     protected static void Tap(string name)
     {
+        Driver.Frames(1);
         GameObject go = Find(name);
         Assert.True(go != null, name + " is not on the screen");
         Vector3 p = Driver.ScreenPosition(go);

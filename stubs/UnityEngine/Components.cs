@@ -38,11 +38,6 @@ namespace UnityEngine
         }
 
         public void SetTextureScale(string propertyName, Vector2 scale) { textureScales[propertyName] = scale; }
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Vector2 scale;
-            return textureScales.TryGetValue(propertyName, out scale) ? scale : Vector2.one;
-        }
     }
 
     public class Renderer : Component

@@ -26,16 +26,7 @@ namespace UnityEngine
         public override bool Equals(object o) { return ReferenceEquals(this, o); }
         public override int GetHashCode() { return instanceId; }
 
-        public static Object Instantiate(Object original)
-        {
-            if (original is Component)
-            {
-                Component c = (Component)original;
-                GameObject copy = Engine.Clone(c.gameObject);
-                return copy.components[c.gameObject.components.IndexOf(c)];
-            }
-            return Engine.Clone((GameObject)original);
-        }
+        public static Object Instantiate(Object original) { return Engine.Clone((GameObject)original); }
 
         public static void Destroy(Object o) { Engine.DestroyLater(o); }
 

@@ -49,8 +49,7 @@ namespace UnityEngine
         /// <summary>Ends the world: every object is destroyed, time starts again.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (go.transform.parent == null) DestroyNow(go);
+            Quit();
             coroutines.Clear();
             toDestroy.Clear();
             Errors.Clear();

@@ -30,11 +30,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Engine.DestroyLater(o); }
 
-        public static void DontDestroyOnLoad(Object o)
-        {
-            GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
-            if (go != null) go.transform.root.gameObject.keepOnLoad = true;
-        }
+        public static void DontDestroyOnLoad(Object o) { ((GameObject)o).transform.root.gameObject.keepOnLoad = true; }
     }
 
     public class GameObject : Object

@@ -86,6 +86,10 @@ public static class Scenes
         GameObject popupObject = Make("Popup", null, new Vector3(0, 0, -1));
         PopupManager popup = popupObject.AddComponent<PopupManager>();
         popup.background = Plane("PopupBackground", popupObject, new Vector3(0, 0, 0.05f), Vector3.one, "PopupBG");
+        // A Unity plane turned to face the camera (Start scales its width on X and its height on Z); its
+        // collider takes the touches meant for what lies under the popup.
+        popup.background.transform.Rotate(new Vector3(1, 0, 0), -90);
+        popup.background.AddComponent<BoxCollider>().size = new Vector3(1, 0.01f, 1);
         popup.textLabel = Label("PopupText", popupObject, new Vector3(0, 0.06f, 0));
         popup.YesBtn = Button("YesBtn", popupObject, new Vector3(-0.1f, -0.08f, 0), BUTTON);
         popup.NoBtn = Button("NoBtn", popupObject, new Vector3(0.1f, -0.08f, 0), BUTTON);
@@ -181,6 +185,7 @@ public static class Scenes
 
         GameObject victoryObject = Make("VictoryScreen", levelObject, new Vector3(0, 0, -0.9f));
         level.victoryScreen = victoryObject.AddComponent<VictoryScreen>();
+        Button("VictoryBackground", victoryObject, new Vector3(0, 0, 0.01f), FullScreen);
         level.victoryScreen.starIcons = new GameObject[3];
         for (int i = 0; i < 3; i++)
             level.victoryScreen.starIcons[i] = Plane("VictoryStar" + (i + 1), victoryObject, new Vector3(-0.1f + 0.1f * i, 0.08f, 0), BUTTON, "VictoryStar");
@@ -285,6 +290,7 @@ public static class Scenes
         GameObject animationObject = Prefab("Prefabs/PackageOpenAnimation");
         PackageOpenAnimation animation = animationObject.AddComponent<PackageOpenAnimation>();
         animation.fade = Plane("PackageOpenFade", animationObject, Vector3.zero, FullScreen, "Fade");
+        animation.fade.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0);
         animation.animation = Plane("PackageOpenFrames", animationObject, new Vector3(0, 0, -0.01f), new Vector3(0.5f, 0.5f, 0.5f), "Blank");
 
         foreach (string set in new[] { "Reef", "Battle", "Kraken", "Storm" })

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,9 @@ public class LevelTests : GameTest
         Assert.True(Find("win_sound") == null);
         Assert.True(Engine.Objects.First(go => go.name == "WIN").GetComponent<AudioSource>().isPlaying);
         Assert.Equal(new[] { "Textures/levelComplete" }, Enumerable.Range(1, 3).Select(i => Get<Renderer>("VictoryStar" + i).material.mainTexture.name).Distinct());
+        Tap("HintButton");
+        Assert.Equal(3, Vars.Hints);
+        Assert.Single(Regex.Matches(Output, "TrackEvent: CompleteLevel"));
         Tap("VictoryNextBtn");
         Assert.Equal("Level: 2", Text("LevelNumber"));
         Assert.Null(Find("VictoryScreen"));
@@ -100,6 +104,10 @@ public class LevelTests : GameTest
         StartLevel(1);
         SolveLevel();
         Assert.True(Find("PackageOpenAnimation(Clone)") != null);
+        Chip chip = Chips[0];
+        Vector3 before = chip.transform.position, p = Camera.main.WorldToScreenPoint(chip.Parts[0].transform.position);
+        Driver.Drag(p.x, p.y, 50, 50);
+        Assert.Equal(before, chip.transform.position);
         Driver.Wait(7);
         Assert.Contains("FB.Post: Caramba! Battle chest is opened now!", Output);
         Assert.Null(Find("PackageOpenAnimation(Clone)"));

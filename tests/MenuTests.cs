@@ -16,6 +16,8 @@ public class MenuTests : GameTest
         StartToMenu();
         Assert.Equal("Total: 2", Text("TotalScores"));
         Assert.StartsWith("Share with your friends", Text("PopupText"));
+        Tap("ShopButton");
+        Assert.Null(Find("ShopScreen"));
         Tap("NoBtn");
         Tap("ShopButton");
         Assert.True(Find("ShopScreen") != null);

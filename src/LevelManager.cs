@@ -638,6 +638,7 @@ public class LevelManager : MonoBehaviour
         {
             return;
         }
+        Analytics.Instance.Hint();
         Chip chip = renderedChips[hintCount];
 
         // Обновляем поле
@@ -675,7 +676,6 @@ public class LevelManager : MonoBehaviour
         chip.SetHintState();
         chipMovingManager.Hold();
         ++hintCount;
-        Analytics.Instance.Hint();
     }
 
     private void ReturnToMenuWithAnalytics()

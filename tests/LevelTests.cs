@@ -130,8 +130,12 @@ public class LevelTests : GameTest
         Vector3 before = chip.transform.position;
         DragChip(chip, 0, 0);
         Assert.Equal(before, chip.transform.position);
+        Tap("HintButton");
+        Tap("HintButton");
+        Assert.Contains("TrackEvent: CompleteLevelReefLevel01[time=20][hints=3]", Output);
+        Tap("VictoryNextBtn");
 
-        Vars.Hints = 0;
+        Assert.Equal(0, Vars.Hints);
         Tap("HintButton");
         Assert.StartsWith("Not enough hints", Text("PopupText"));
         Tap("YesBtn");

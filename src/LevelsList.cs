@@ -64,7 +64,7 @@ public class LevelsList : MonoBehaviour
         if (!isSwipe) return;
 
         float x = touch.position.x / Screen.width - 0.5f - startSwipePosition;
-        x = Mathf.Clamp(x, -2, 0);
+        x = Mathf.Clamp(x, minLinePosition, maxLinePosition);
         levelsLine.transform.localPosition = new Vector3(x, 0, 0);
 
         while (lastPoints.Count == 5)
@@ -119,7 +119,7 @@ public class LevelsList : MonoBehaviour
             }
         }
 
-        currentLinePosition = Mathf.Clamp(currentLinePosition, -2, 0);
+        currentLinePosition = Mathf.Clamp(currentLinePosition, minLinePosition, maxLinePosition);
         minDistance = Mathf.Abs(levelsLine.transform.localPosition.x - currentLinePosition);
 
         iTween.MoveTo(levelsLine, iTween.Hash(

@@ -105,8 +105,10 @@ public class MenuTests : GameTest
         Tap("NextPageBtn");
         Driver.Wait(1);
         Assert.Null(Find("NextPageBtn"));
-        Assert.InRange(Driver.ScreenPosition(buttons[9].gameObject).x, 0, Screen.width);
         Vector3 swipe = Driver.ScreenPosition(Find("LevelsSwipe"));
+        Driver.Drag(swipe.x + 200, swipe.y, swipe.x - 200, swipe.y);
+        Driver.Wait(1);
+        Assert.InRange(Driver.ScreenPosition(buttons[9].gameObject).x, 0, Screen.width);
         Driver.Drag(swipe.x - 200, swipe.y, swipe.x + 200, swipe.y);
         Driver.Wait(1);
         Assert.InRange(Driver.ScreenPosition(buttons[0].gameObject).x, 0, Screen.width);

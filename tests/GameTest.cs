@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(DataFolder);
         Environment.SetEnvironmentVariable("PLAYER_DATA", DataFolder);
         Engine.Reset();
+        Engine.SetScreen(1280, 800);
         Console.SetOut(output);
     }
 

@@ -58,8 +58,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void EveryShippedLevelIsCoveredOnceByItsAnswerOnAllowedLand()
+    public void EveryShippedLevelIsCoveredOnceByItsAnswerOnAllowedLandInsideTheScreen()
     {
+        Engine.SetScreen(1280, 720);
+        StartToMenu();
         Vars.LoadPackages();
         Assert.Equal(new[] { 10, 3, 3, 3 }, Vars.Packages.Select(p => p.Levels.Count));
         foreach (Level level in Vars.Packages.SelectMany(p => p.Levels))
@@ -69,6 +71,9 @@ public class RuleTests : GameTest
             Assert.Equal(cells.Count, cells.Distinct().Count());
             Assert.All(cells, c => Assert.True(Level.ChipLandPossible(level.Land[c.X, c.Y], level.Chips[c.X, c.Y])));
             Assert.True(level.Stars3 < level.Stars2 && level.Stars2 < level.Stars1);
+            LevelManager.CurrentLevel = level;
+            Vector3 top = CellOnScreen(level.Width - 1, level.Height - 1), bottom = CellOnScreen(0, 0);
+            Assert.True(bottom.x > 0 && bottom.y > 0 && top.x < Screen.width && top.y < Screen.height, level.Name + " leaves the screen");
         }
         Assert.True(Level.ChipLandPossible(Level.LandType.Eskimo, Level.ChipType.Empty));
         Assert.False(Level.ChipLandPossible(Level.LandType.Eskimo, Level.ChipType.Bear));

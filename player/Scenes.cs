@@ -199,6 +199,7 @@ public static class Scenes
         level.completePackageScreen.background = completeBackground.gameObject;
         level.completePackageScreen.clickHandler = completeBackground;
         level.completePackageScreen.fade = Plane("CompletePackageFade", completeObject, new Vector3(0, 0, -0.01f), FullScreen, "Fade", false);
+        level.completePackageScreen.fade.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0);
         UILabel completeLabel = Label("CompletePackageLabel", completeObject, new Vector3(0, 0.2f, -0.02f), false);
         completeLabel.text = "Chest complete!";
         level.completePackageScreen.label = completeLabel.gameObject;

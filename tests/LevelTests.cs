@@ -85,6 +85,11 @@ public class LevelTests : GameTest
         Assert.Null(Find("NextPageBtn"));
         StartLevel(10);
         SolveLevel();
+        Assert.True(Find("CompletePackageFade") != null);
+        Tap("HintButton");
+        Tap("RestartButton");
+        Assert.Equal(3, Vars.Hints);
+        Assert.Null(Find("Popup"));
         Driver.Wait(3);
         Assert.True(Find("CompletePackageBackground") != null);
         Assert.Null(Find("VictoryScreen"));
@@ -92,6 +97,7 @@ public class LevelTests : GameTest
         Driver.Frames(2);
         Assert.True(Find("VictoryScreen") != null);
         Assert.Null(Find("VictoryNextBtn"));
+        Assert.Single(Regex.Matches(Output, "TrackEvent: CompleteLevel"));
         NoErrors();
     }
 

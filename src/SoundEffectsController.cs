@@ -27,8 +27,8 @@ public class SoundEffectsController : MonoBehaviour
 	private Dictionary<MusicTypes, AudioClip> audioClips = new Dictionary<MusicTypes, AudioClip>();
 	
 	/// <summary>
-	/// Upper bound on simultaneous sources per effect type; PlayEffect indexes it for every type it
-	/// is asked to play.
+	/// Upper bound on simultaneous sources per effect type; PlayEffect plays nothing for a type
+	/// without a record.
 	/// </summary>
 	private Dictionary<SoundEffectsTypes, int> _effectsMaxCount = new Dictionary<SoundEffectsTypes, int>();
 	private Dictionary<SoundEffectsTypes, float> _effectsVolume = new Dictionary<SoundEffectsTypes, float>();
@@ -110,7 +110,7 @@ public class SoundEffectsController : MonoBehaviour
 	public IEnumerator LoadSoundsCoroutine()
 	{
         // Effect clips and max counts exist only after the end of the current frame, so PlayEffect
-        // needs this coroutine to have run.
+        // plays nothing before this coroutine has run.
         yield return new WaitForEndOfFrame();
 
         soundEffects.Add(SoundEffectsTypes.CHIP_LOCATE, Resources.Load("Sounds/chip_tap") as AudioClip);
@@ -240,7 +240,7 @@ public class SoundEffectsController : MonoBehaviour
     /// </summary>
     private IEnumerator SmoothlyChangeVolume(float volumLevel)
     {
-        foreach (var entry in _musicInstantiated)
+        foreach (var entry in new List<KeyValuePair<MusicTypes, AudioSource>>(_musicInstantiated))
         {
             if (entry.Value.volume >= volumLevel)
             {
@@ -282,7 +282,7 @@ public class SoundEffectsController : MonoBehaviour
 			_pausedMusicTime = _musicInstantiated[_currentMusic].time;
 		}
 		
-		foreach (var entry in _musicInstantiated)
+		foreach (var entry in new List<KeyValuePair<MusicTypes, AudioSource>>(_musicInstantiated))
 		{
             Debug.Log("SoundEffectsController :: Stop [" + entry.Key + "]");
             if (entry.Value.volume > 0)
@@ -405,6 +405,7 @@ public class SoundEffectsController : MonoBehaviour
 		if (!_effectsMaxCount.ContainsKey(effect))
 		{
 			Debug.LogWarning("SoundEffectsController :: effectsMaxCount need record [" + effect.ToString() + "]");
+			return;
 		}
 		
 		if (index == -1 && _effectsInstantiated[effect].Count < _effectsMaxCount[effect])
@@ -419,8 +420,7 @@ public class SoundEffectsController : MonoBehaviour
 			// With effects disabled a source may still be created, but nothing plays.
 			if (_effectsAllowed)
 			{
-				if (loop)
-					tmp.loop = true;
+				tmp.loop = loop;
 					
 				tmp.time = time;
 				tmp.volume = volume;
@@ -432,7 +432,7 @@ public class SoundEffectsController : MonoBehaviour
 	public void StopEffect(SoundEffectsTypes effect)
 	{
 		// Only the first source of the type is stopped; others in the pool keep playing.
-		if (_effectsInstantiated.ContainsKey(effect) && _effectsInstantiated[effect][0] != null)
+		if (_effectsInstantiated.ContainsKey(effect) && _effectsInstantiated[effect].Count > 0 && _effectsInstantiated[effect][0] != null)
 		{
 			AudioSource source = (AudioSource)(_effectsInstantiated[effect][0]);
 			
@@ -453,7 +453,7 @@ public class SoundEffectsController : MonoBehaviour
 		
 		foreach(KeyValuePair<SoundEffectsTypes, ArrayList> entry in _effectsInstantiated)
 		{
-			if(entry.Value[0] != null)
+			if(entry.Value.Count > 0 && entry.Value[0] != null)
 			{
 				AudioSource source = (AudioSource)(entry.Value[0]);
 				
@@ -479,7 +479,7 @@ public class SoundEffectsController : MonoBehaviour
 	
 	public void PauseEffect(SoundEffectsTypes effect)
 	{
-		if (_effectsInstantiated.ContainsKey(effect) && _effectsInstantiated[effect][0] != null)
+		if (_effectsInstantiated.ContainsKey(effect) && _effectsInstantiated[effect].Count > 0 && _effectsInstantiated[effect][0] != null)
 		{
 			AudioSource source = (AudioSource)(_effectsInstantiated[effect][0]);
 			

@@ -42,6 +42,7 @@ public class RuleTests : GameTest
     [Fact]
     public void EffectsPlayFromPoolsCappedPerTypeAndNotAtAllWhileDisabled()
     {
+        SoundEffectsController.Instance.PlayEffect(SoundEffectsTypes.CLICK);
         StartToMenu();
         SoundEffectsController sound = SoundEffectsController.Instance;
         for (int i = 0; i < 7; i++) sound.PlayEffect(SoundEffectsTypes.HORN);
@@ -51,6 +52,16 @@ public class RuleTests : GameTest
         Assert.Equal(5, Sources("HORN").Count(s => s.isPlaying));
         Assert.Single(Sources("ERROR"));
         Assert.Empty(Sources("None"));
+        sound.PauseAllEffects();
+        Assert.False(Sources("HORN")[0].isPlaying);
+        sound.UnPauseAllEffects();
+        Assert.True(Sources("HORN")[0].isPlaying);
+        sound.PlayEffect(SoundEffectsTypes.WIN, true);
+        Driver.Wait(1.5f);
+        sound.StopEffect(SoundEffectsTypes.WIN);
+        sound.PlayEffect(SoundEffectsTypes.WIN);
+        Driver.Wait(1.5f);
+        Assert.False(Sources("WIN").Single().isPlaying);
         sound.DisableEffects();
         sound.PlayEffect(SoundEffectsTypes.WIN);
         Assert.False(Sources("WIN").Single().isPlaying);

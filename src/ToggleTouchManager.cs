@@ -71,8 +71,8 @@ public class ToggleTouchManager : TouchManager
     protected override void FingerEnd(TouchArgs touch)
     {
         // Flipped before the base call so Click and TouchFinished handlers already see the new
-        // value.
-        if (isClick)
+        // value; only the release of a press flips it.
+        if (isClick && isSelected)
         {
             isToggled = !isToggled;
         }

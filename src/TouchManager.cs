@@ -22,7 +22,7 @@ public class TouchManager : MonoBehaviour
 
     private BoxCollider currentCollider;
 
-    private bool isSelected;
+    protected bool isSelected;
 
     private Vector3 sizeCollider = new Vector3(1, 1, 0.01f), 
         centerCollider = new Vector3(0, 0, 0);

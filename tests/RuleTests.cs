@@ -171,6 +171,15 @@ public class RuleTests : GameTest
         Driver.Drag(sound.x, sound.y, sound.x + 20, sound.y);
         Assert.True(Get<ToggleTouchManager>("SoundButton").IsToggled);
         Assert.Equal("Textures/SoundOff", Get<Renderer>("SoundButton").material.mainTexture.name);
+        Touch first = new Touch { fingerId = 0, position = new Vector2(sound.x, sound.y) }, second = new Touch { fingerId = 1, position = first.position };
+        Input.SetTouches(first, second);
+        Driver.Frames(1);
+        Input.SetTouches(second);
+        Driver.Frames(1);
+        Input.SetTouches();
+        Driver.Frames(1);
+        Assert.False(Get<ToggleTouchManager>("SoundButton").IsToggled);
+        Assert.Equal("Textures/SoundOn", Get<Renderer>("SoundButton").material.mainTexture.name);
         Driver.Drag(shop.x, shop.y, shop.x - 20, shop.y);
         Assert.True(Find("ShopScreen") != null);
         NoErrors();

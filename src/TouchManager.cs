@@ -28,10 +28,10 @@ public class TouchManager : MonoBehaviour
         centerCollider = new Vector3(0, 0, 0);
 
     /// <summary>
-    /// Integer division of the screen width: on a 1080-pixel-wide screen the threshold is 27
-    /// pixels.
+    /// Integer division of the screen width, set at Start: on a 1080-pixel-wide screen the
+    /// threshold is 27 pixels.
     /// </summary>
-    protected float clickEps = Screen.width / 40;
+    protected float clickEps;
 
     /// <summary>
     /// Depth is always 0.01. Calls before Start are applied when Start adds the collider; if the
@@ -57,6 +57,7 @@ public class TouchManager : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
+        clickEps = Screen.width / 40;
         if (gameObject.GetComponent<Collider>() == null)
         {
             currentCollider = gameObject.AddComponent<BoxCollider>();

@@ -32,6 +32,8 @@ public class Chip : MonoBehaviour
     public void CacheBasicOptions()
     {        
         this.basicOptions = new Chip();
+        this.basicOptions.Width = this.Width;
+        this.basicOptions.Height = this.Height;
         this.basicOptions.LeftBorder = this.LeftBorder;
         this.basicOptions.RightBorder = this.RightBorder;
         this.basicOptions.TopBorder = this.TopBorder;
@@ -48,6 +50,8 @@ public class Chip : MonoBehaviour
 
     public void RestoreBasicOptions()
     {
+        this.Width = this.basicOptions.Width;
+        this.Height = this.basicOptions.Height;
         this.LeftBorder = this.basicOptions.LeftBorder;
         this.RightBorder = this.basicOptions.RightBorder;
         this.TopBorder = this.basicOptions.TopBorder;

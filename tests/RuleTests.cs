@@ -115,14 +115,17 @@ public class RuleTests : GameTest
         Chip chip = Chips[0];
         IntPoint[] cells = chip.ChipParts.Keys.ToArray();
         float left = chip.LeftBorder, bottom = chip.BottomBorder;
+        int width = chip.Width, height = chip.Height;
         chip.Rotate(-90f);
         Assert.Equal(cells.Select(c => c.Rotate()).ToArray(), chip.ChipParts.Keys.ToArray());
         Assert.Equal(bottom, chip.LeftBorder);
         chip.Rotate(90f);
         Assert.Equal(cells.Select(c => c.Rotate().Rotate().Rotate()).ToArray(), chip.ChipParts.Keys.ToArray());
         Assert.Equal(left, chip.BottomBorder);
+        Assert.Equal(new[] { height, width }, new[] { chip.Width, chip.Height });
         chip.Rotate(0f);
         Assert.Equal(cells, chip.ChipParts.Keys.ToArray());
+        Assert.Equal(new[] { width, height }, new[] { chip.Width, chip.Height });
     }
 
     [Fact]

@@ -108,7 +108,7 @@ public class Character : MonoBehaviour
 	{
 		if (idleAnimation == null || idleAnimation.Length < 1)
 		{
-			yield return null;
+			yield break;
 		}
 		foreach (Texture frame in idleAnimation)
 		{
@@ -119,7 +119,10 @@ public class Character : MonoBehaviour
 			RenderHelper.ChangeTexture(PictureObject, frame);
 			yield return new WaitForSeconds(FRAMES_TIMEOUT);
 		}
-		RenderHelper.ChangeTexture(PictureObject, BasicTexture);
+		if (isOnTheGrid)
+		{
+			RenderHelper.ChangeTexture(PictureObject, BasicTexture);
+		}
 	}
 
 	private void OnEnable()

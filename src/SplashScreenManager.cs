@@ -1,7 +1,7 @@
 /*
  * Shows a splash object for three seconds, sizes the orthographic camera and stores screen values
  * in Vars, then loads the main scene and fades the object's alpha out; the object survives the
- * load so the fade finishes over the new scene.
+ * load so the fade finishes over the new scene, and is destroyed when it ends.
  */
 using UnityEngine;
 using System.Collections;
@@ -66,5 +66,7 @@ public class SplashScreenManager : MonoBehaviour {
             GetComponent<Renderer>().material.color = 
                 Color.Lerp(targerColor, startColor, time);
         }
+
+        Destroy(gameObject);
     }
 }

@@ -107,6 +107,10 @@ public class LevelManager : MonoBehaviour
         HintButton.transform.localPosition = new Vector3(-0.35f, -(Vars.ScreenHeight - 0.1f) / 2f, START_CHIPS_Z);
         HintButton.Click += () =>
         {
+            if (hintCount >= renderedChips.Count)
+            {
+                return;
+            }
             if (Vars.Hints > 0)
             {
                 SoundEffectsController.Instance.PlayEffect(SoundEffectsTypes.HORN);

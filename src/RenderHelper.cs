@@ -6,7 +6,7 @@ public static class RenderHelper {
 
 	public static float RandomRotate(GameObject go)
 	{
-		float dA = Random.Range(0, 3) * 90;
+		float dA = Random.Range(0, 4) * 90;
 		go.transform.Rotate(Vector3.forward, dA);
 		return dA;
 	}

@@ -17,7 +17,7 @@ public struct TouchArgs
 	public TouchArgs(Touch touch)
 	{
 		_startPosition = Vector3.zero;
-		_position = (Vector3)touch.position;
+		_position = touch.position;
 		_fingerId = touch.fingerId;
 	}
 }
@@ -170,7 +170,7 @@ public class FingerManager : MonoBehaviour
     
     public Vector3 GetMoveSpeed(Collider collider)
     {
-        if (!(bool)collider)
+        if (!collider)
             return Vector3.zero;
         
         int colliderID = collider.GetInstanceID();
@@ -263,7 +263,7 @@ public class FingerManager : MonoBehaviour
         public override string ToString()
         {
             string text = string.Format("#{0}", touch.fingerId);
-            if ((bool)collider)
+            if (collider)
                 text += string.Format("(collider {0})", collider.name);
             return text;
         }

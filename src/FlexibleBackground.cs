@@ -18,7 +18,7 @@ public class FlexibleBackground : MonoBehaviour {
                 float scale = 1;
                 if((float)tex.width / tex.height > (float)Screen.width / Screen.height)
                 {
-                    scale = (float)Screen.height / ((float)Screen.width * imageRatio);
+                    scale = Screen.height / (Screen.width * imageRatio);
                 }
                 transform.localScale = new Vector3(scale, 1, imageRatio * scale);
             }

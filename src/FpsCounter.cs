@@ -26,9 +26,9 @@ public class FpsCounter : MonoBehaviour
 		timeleft -= Time.deltaTime;
 		accum += Time.timeScale / Time.deltaTime;
 		frames++;
-		if ((double)timeleft <= 0.0)
+		if (timeleft <= 0f)
 		{
-			FPS = accum / (float)frames;
+			FPS = accum / frames;
 			timeleft = updateInterval;
 			accum = 0f;
 			frames = 0;

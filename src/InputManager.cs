@@ -101,7 +101,7 @@ public class InputManager : MonoBehaviour
 
 	private void Notify(Collider colliderToNotify, string message, object messageBody = null)
 	{
-		if ((bool)colliderToNotify)
+		if (colliderToNotify)
 		{
 			if (messageBody == null)
 			{

@@ -21,9 +21,9 @@ public class Kraken : MonoBehaviour
 	{
 		eyes.SetActive(false);
 		// A 4:3 screen at 1.33 takes this layout, while 16:9 at 1.78 keeps the default one.
-		if ((float)Screen.width / (float)Screen.height <= 1.5f)
+		if ((float)Screen.width / Screen.height <= 1.5f)
 		{
-			base.gameObject.transform.localPosition = new Vector3(0.02f, 0.045f, -0.001f);
+			gameObject.transform.localPosition = new Vector3(0.02f, 0.045f, -0.001f);
 			background.transform.localScale = new Vector3(0.975f, 1f, 0.75f);
 			eyes.transform.localScale = new Vector3(0.145f, 1f, 0.03833f);
 			eyes.transform.localPosition = new Vector3(-0.02f, 0.237f, -0.01f);

@@ -221,7 +221,7 @@ public class Level
 			var y = yOffset - minY + answerChip[i].Y;
 			chipPart.transform.localPosition = new Vector3(x, y, -0.01f);
 
-			chip.ChipParts.Add(new IntPoint((int)x, (int)y), Chips[answerChip[i].X, answerChip[i].Y]);
+			chip.ChipParts.Add(new IntPoint(x, y), Chips[answerChip[i].X, answerChip[i].Y]);
 
 			if (doubleFish)
 			{

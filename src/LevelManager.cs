@@ -590,7 +590,7 @@ public class LevelManager : MonoBehaviour
 
     private IEnumerator OpenPackage(Package package)
     {
-        var packAnimation = (Instantiate(Resources.Load("Prefabs/PackageOpenAnimation") as GameObject) as GameObject).GetComponent<PackageOpenAnimation>();
+        var packAnimation = (Instantiate(Resources.Load("Prefabs/PackageOpenAnimation")) as GameObject).GetComponent<PackageOpenAnimation>();
         packAnimation.transform.localPosition = new Vector3(0, 0, -1.0f);
         yield return StartCoroutine(packAnimation.Play(package.OpenAnimationFrames));
         yield return new WaitForSeconds(0.5f);

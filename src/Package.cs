@@ -102,9 +102,9 @@ public class Package
     public Level GetLevel(JSONObject levelJSON)
     {
         Level level = new Level(levelJSON["name"].str, (int)levelJSON["width"].n, (int)levelJSON["height"].n);
-        level.Stars1 = (float)levelJSON["stars1"].n;
-        level.Stars2 = (float)levelJSON["stars2"].n;
-        level.Stars3 = (float)levelJSON["stars3"].n;
+        level.Stars1 = levelJSON["stars1"].n;
+        level.Stars2 = levelJSON["stars2"].n;
+        level.Stars3 = levelJSON["stars3"].n;
 
         JSONObject landJSON = levelJSON["land"];
         foreach (JSONObject land in landJSON.list)

@@ -190,7 +190,7 @@ public class PackagesList : MonoBehaviour {
         prevPackIcon.transform.parent = packagesLine.transform;
         prevPackIcon.transform.localPosition = new Vector3(-currentLinePosition - 1, 0f, -0.01f);
         isSwipe = true;
-        startSwipePosition = touch.position.x / (float)Screen.width -0.5f - packagesLine.transform.localPosition.x;
+        startSwipePosition = touch.position.x / Screen.width -0.5f - packagesLine.transform.localPosition.x;
         lastPoints.Clear();
 	}
 
@@ -200,7 +200,7 @@ public class PackagesList : MonoBehaviour {
         {
             return;
         }
-        float newPostionX = touch.position.x / (float)Screen.width - 0.5f - startSwipePosition;
+        float newPostionX = touch.position.x / Screen.width - 0.5f - startSwipePosition;
         packagesLine.transform.localPosition = new Vector3(newPostionX,  0f, 0f);
         while (lastPoints.Count == 5)
         {

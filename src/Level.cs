@@ -41,8 +41,7 @@ public class Level
 		{
 			if (PlayerPrefs.HasKey(Package.Title + Package.Levels.IndexOf(this) + "Scores"))
 			{
-				var value = PlayerPrefs.GetInt(Package.Title + Package.Levels.IndexOf(this) + "Scores");
-				return value;
+				return PlayerPrefs.GetInt(Package.Title + Package.Levels.IndexOf(this) + "Scores");
 			}
 			return 0;
 		}
@@ -58,8 +57,7 @@ public class Level
 		{
 			if (PlayerPrefs.HasKey(Package.Title + Package.Levels.IndexOf(this) + "PassedTime"))
 			{
-				var value = PlayerPrefs.GetFloat(Package.Title + Package.Levels.IndexOf(this) + "PassedTime");
-				return value;
+				return PlayerPrefs.GetFloat(Package.Title + Package.Levels.IndexOf(this) + "PassedTime");
 			}
 			return 0;
 		}

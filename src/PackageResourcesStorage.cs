@@ -159,8 +159,7 @@ public static class PackageResourcesStorage
 
 	private static bool isBasic()
 	{
-		int num = Random.Range(0, 5);
-		if (num == 0)
+		if (Random.Range(0, 5) == 0)
 		{
 			return true;
 		}

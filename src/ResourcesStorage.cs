@@ -88,8 +88,7 @@ public static class ResourcesStorage
 	
 	public static Texture GetLandTexture()
 	{
-        int index = Random.Range(0, LandTextures.Length);
-		return LandTextures[index];
+		return LandTextures[Random.Range(0, LandTextures.Length)];
 	}
 
     public static GameObject GetObstacle()

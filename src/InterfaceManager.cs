@@ -72,7 +72,7 @@ public class InterfaceManager : MonoBehaviour
 		Vars.LoadPackages();
 		MainCamera.Resize();
 		instance = this;
-		SoundButton.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+		SoundButton.transform.localScale = Vector3.one * BUTTONS_SCALE;
 		// The y value is -(ScreenHeight - 0.1)/2, so ScreenHeight 1.6 gives -0.75.
 		SoundButton.transform.localPosition = new Vector3(-0.45f, -(Vars.ScreenHeight - 0.1f) / 2f, -0.1f);
 		// A toggled button means muted: a stored SoundOn of 0 mutes, and a missing key leaves
@@ -131,7 +131,7 @@ public class InterfaceManager : MonoBehaviour
 			}
 			else if (currentView == MainMenu)
 			{
-				instance.popupManager.ShowConfirmationDialog("Do you want\nto exit the game?", ExitGame, null);
+				instance.popupManager.ShowConfirmationDialog(EXIT_GAME_CONFIRMATION, ExitGame, null);
 			}
 			else if (currentView == SelectLevelMenu)
 			{

@@ -33,10 +33,10 @@ public class Kraken : MonoBehaviour
 	private void Update()
 	{
 		time += Time.deltaTime;
-		if (time > 4f)
+		if (time > CLOSED)
 		{
 			eyes.SetActive(true);
-			if (time > 6f)
+			if (time > OPENED)
 			{
 				eyes.SetActive(false);
 				time = 0f;

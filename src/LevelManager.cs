@@ -103,7 +103,7 @@ public class LevelManager : MonoBehaviour
 
     void Start()
     {
-        HintButton.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        HintButton.transform.localScale = Vector3.one * InterfaceManager.BUTTONS_SCALE;
         HintButton.transform.localPosition = new Vector3(-0.35f, -(Vars.ScreenHeight - 0.1f) / 2f, START_CHIPS_Z);
         HintButton.Click += () =>
         {
@@ -126,7 +126,7 @@ public class LevelManager : MonoBehaviour
 
         levelNumberObject.transform.localPosition = new Vector3(-0.48f, Vars.ScreenHeight / 2f - 0.04f, START_CHIPS_Z);
 
-        MenuButton.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        MenuButton.transform.localScale = Vector3.one * InterfaceManager.BUTTONS_SCALE;
         MenuButton.transform.localPosition = new Vector3(0.45f, -(Vars.ScreenHeight - 0.1f) / 2f, START_CHIPS_Z);
         MenuButton.Click += () =>
         {
@@ -134,7 +134,7 @@ public class LevelManager : MonoBehaviour
             ShowExitPopup();
         };
 
-        RestartButton.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        RestartButton.transform.localScale = Vector3.one * InterfaceManager.BUTTONS_SCALE;
         RestartButton.transform.localPosition = new Vector3(0.35f, -(Vars.ScreenHeight - 0.1f) / 2f, START_CHIPS_Z);
         RestartButton.Click += () =>
         {

@@ -132,8 +132,8 @@ public class OutlineHelper
                 joint.transform.Rotate (Vector3.back, 270);
                 if (IsPointOut(point2, point1, point3))
                 {
-                    dX = 0.24f * 0.5f;
-                    dY = -0.24f * 0.5f;
+                    dX = CHIP_CORNER_SIZE * 0.5f;
+                    dY = -CHIP_CORNER_SIZE * 0.5f;
                 }                    
             }
             
@@ -141,8 +141,8 @@ public class OutlineHelper
             {
                 if (IsPointOut(point2, point1, point3))
                 {
-                    dX = -0.24f * 0.5f;
-                    dY = -0.24f * 0.5f;
+                    dX = -CHIP_CORNER_SIZE * 0.5f;
+                    dY = -CHIP_CORNER_SIZE * 0.5f;
                 }
             }
 
@@ -151,8 +151,8 @@ public class OutlineHelper
                 joint.transform.Rotate(Vector3.back, 90);
                 if (IsPointOut(point2, point1, point3))
                 {
-                    dX = -0.24f * 0.5f;
-                    dY = 0.24f * 0.5f;
+                    dX = -CHIP_CORNER_SIZE * 0.5f;
+                    dY = CHIP_CORNER_SIZE * 0.5f;
                 }
             }
             
@@ -161,8 +161,8 @@ public class OutlineHelper
                 joint.transform.Rotate(Vector3.back, 180);
                 if (IsPointOut(point2, point1, point3))
                 {
-                    dX = 0.24f * 0.5f;
-                    dY = 0.24f * 0.5f;
+                    dX = CHIP_CORNER_SIZE * 0.5f;
+                    dY = CHIP_CORNER_SIZE * 0.5f;
                 }
                 
             }

@@ -30,7 +30,7 @@ public class ShopManager : MonoBehaviour
 
     private void Start()
     {
-        MenuButton.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        MenuButton.transform.localScale = Vector3.one * InterfaceManager.BUTTONS_SCALE;
         MenuButton.transform.localPosition = new Vector3(0.43f, -(Vars.ScreenHeight - 0.1f) / 2, -0.1f);
 
         MenuButton.Click += delegate

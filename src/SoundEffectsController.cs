@@ -14,7 +14,7 @@ using System.Collections.Generic;
 public class SoundEffectsController : MonoBehaviour
 {
 	/// <summary>
-	/// Used as the step count of the per-source fade-in, so at 0.1 per step the track settles at
+	/// Used as the step count of the music fade-ins, so at 0.1 per step the track settles at
 	/// volume 0.5.
 	/// </summary>
 	private const int MUSIC_VOLUME = 5;
@@ -192,7 +192,7 @@ public class SoundEffectsController : MonoBehaviour
 			_musicInstantiated[_currentMusic].mute = false;
 			
 			// fadein
-			for (int i = 1; i <= 5; ++i)
+			for (int i = 1; i <= MUSIC_VOLUME; ++i)
 			{
 				_musicInstantiated[_currentMusic].volume = i * 0.1f;
 				yield return new WaitForSeconds(0.1f);
@@ -538,7 +538,7 @@ public class SoundEffectsController : MonoBehaviour
 				_musicInstantiated[music].Play();
 
                 // fadein
-                for (int i = 1; i <= 5; ++i)
+                for (int i = 1; i <= MUSIC_VOLUME; ++i)
                 {
                     _musicInstantiated[music].volume = i * 0.1f;
                     yield return new WaitForSeconds(0.1f);

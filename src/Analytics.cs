@@ -80,12 +80,12 @@ public class Analytics : MonoBehaviour
 
 	private int GetRangeFromTime()
 	{
-		int tmp = 0;
+		int range = 0;
 		for (int i = 0; i < ranges.Length; i++)
 		{
 			if (time >= ranges[i])
 			{
-				tmp = i + 1;
+				range = i + 1;
 			}
 			else
 			{
@@ -94,6 +94,6 @@ public class Analytics : MonoBehaviour
 		}
 		// Counts the thresholds passed, then adds ten per hint, capped at twenty from two hints
 		// on. For example, 45 s with one hint passes 10, 20 and 40 for 3, giving 13.
-		return hints <= 2 ? hints * 10 + tmp : 20 + tmp;
+		return hints <= 2 ? hints * 10 + range : 20 + range;
 	}
 }

@@ -39,10 +39,10 @@ public class Character : MonoBehaviour
 		// angle is within a tenth of a degree of 180, -90 or 270.
 		if (IsDouble)
 		{
-			float tmpAngle = 0.0f;
-			Vector3 tmpAngleAxis = new Vector3();
-			transform.rotation.ToAngleAxis(out tmpAngle, out tmpAngleAxis);
-			float multiAngle = tmpAngle * tmpAngleAxis.z;
+			float rotationAngle = 0.0f;
+			Vector3 rotationAxis = new Vector3();
+			transform.rotation.ToAngleAxis(out rotationAngle, out rotationAxis);
+			float multiAngle = rotationAngle * rotationAxis.z;
 			if (Mathf.Abs(Mathf.Abs(multiAngle) - 180.0f) < DOUBLE_VERTICAL_ANGLE || Mathf.Abs(multiAngle + 90.0f) < DOUBLE_HORIZONTAL_ANGLE ||
 				Mathf.Abs(multiAngle - 270.0f) < DOUBLE_HORIZONTAL_ANGLE)
 			{

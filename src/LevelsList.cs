@@ -237,26 +237,26 @@ public class LevelsList : MonoBehaviour
         set.transform.parent = levelsLine.transform;
         set.transform.localPosition = Vector3.zero;
 
-        float a = MinX;
-        float b = MaxY;
+        float x = MinX;
+        float y = MaxY;
         int nSet = 0;
         for (int i = 0; i < Vars.CurrentPackage.Levels.Count; i++)
         {
             GameObject levelBtnGO = RenderLevelButton(i);
             levelBtnGO.transform.parent = set.transform;
-            levelBtnGO.transform.localPosition = new Vector3(a, b, -0.01f);
-            a += SIZE + OFFSET;
+            levelBtnGO.transform.localPosition = new Vector3(x, y, -0.01f);
+            x += SIZE + OFFSET;
             curWidth++;
             if (curWidth == WIDTH)
             {
                 curWidth = 0;
-                a = MinX;
-                b -= SIZE + OFFSET;
+                x = MinX;
+                y -= SIZE + OFFSET;
                 curHeight++;
                 if (curHeight == HEIGHT)
                 {
                     curHeight = 0;
-                    b = MaxY;
+                    y = MaxY;
 
                     set = new GameObject("Set");
                     set.transform.parent = levelsLine.transform;        

@@ -143,7 +143,7 @@ public class ShopManager : MonoBehaviour
         unlockChestsButton.GetComponent<Collider>().enabled = false;
     }
     
-    #region IABCross callbacks
+    #region IAPCross callbacks
 
     private void OnConnectComplete(IAPCrossResult result)
     {

@@ -313,12 +313,12 @@ public class SoundEffectsController : MonoBehaviour
 
         if (source.volume > 0)
         {
-            int _i = 4;
-            while (_i > 0)
+            int i = 4;
+            while (i > 0)
             {
-                source.volume = _i * 0.1f;
+                source.volume = i * 0.1f;
                 yield return new WaitForSeconds(0.1f);
-                --_i;
+                --i;
             }
         }
 
@@ -415,16 +415,16 @@ public class SoundEffectsController : MonoBehaviour
 		
 		if (index != -1)
 		{
-			AudioSource tmp = (AudioSource)(_effectsInstantiated[effect][index]);
+			AudioSource source = (AudioSource)(_effectsInstantiated[effect][index]);
 			
 			// With effects disabled a source may still be created, but nothing plays.
 			if (_effectsAllowed)
 			{
-				tmp.loop = loop;
+				source.loop = loop;
 					
-				tmp.time = time;
-				tmp.volume = volume;
-				tmp.Play();
+				source.time = time;
+				source.volume = volume;
+				source.Play();
 			}
 		}
 	}
@@ -558,12 +558,12 @@ public class SoundEffectsController : MonoBehaviour
 		if (_effectsInstantiated[effect].Count >= _effectsMaxCount[effect])
 			return -1;
 			
-		var tmp = new GameObject();
-		tmp.name = effect.ToString();
+		var sourceObject = new GameObject();
+		sourceObject.name = effect.ToString();
 		// Parented to the controller so the source survives scene loads with it.
-		tmp.transform.parent = this.transform;
+		sourceObject.transform.parent = this.transform;
 		
-		var audiosource = tmp.AddComponent<AudioSource>();
+		var audiosource = sourceObject.AddComponent<AudioSource>();
 		audiosource.clip = soundEffects[effect];
 
 		if (_effectsVolume.ContainsKey(effect))
@@ -579,11 +579,11 @@ public class SoundEffectsController : MonoBehaviour
 	
 	private void CreateNewAudioSourceMusic(MusicTypes music)
 	{
-		var tmp = new GameObject();
-        tmp.name = music.ToString();
-		tmp.transform.parent = this.transform;
+		var sourceObject = new GameObject();
+        sourceObject.name = music.ToString();
+		sourceObject.transform.parent = this.transform;
 		
-		var audiosource = tmp.AddComponent<AudioSource>();
+		var audiosource = sourceObject.AddComponent<AudioSource>();
 		audiosource.clip = audioClips[music];
 		
 		_musicInstantiated[music] = audiosource;

@@ -38,8 +38,8 @@ public class SplashScreenManager : MonoBehaviour {
         
         // World y of the screen's bottom edge; twice its absolute value is the visible height when
         // the camera is centred on y=0.
-        float a = Vars.MainCamera.ScreenToWorldPoint(Vector3.zero).y;
-        Vars.ScreenHeight = Mathf.Abs(a * 2);
+        float yOfBorders = Vars.MainCamera.ScreenToWorldPoint(Vector3.zero).y;
+        Vars.ScreenHeight = Mathf.Abs(yOfBorders * 2);
     }
 
     private IEnumerator ShowSplashScreen()

@@ -8,7 +8,7 @@ public static class Scenes
     public const string SPLASH = "Splash";
     public const string MAIN = "Camouflage_Unity";
 
-    private static readonly Vector3 BUTTON = new Vector3(0.1f, 0.1f, 0.1f);
+    private static readonly Vector3 BUTTON = Vector3.one * InterfaceManager.BUTTONS_SCALE;
 
     /// <summary>Registers both scenes and the prefabs that Resources.Load finds.</summary>
     public static void Register()
